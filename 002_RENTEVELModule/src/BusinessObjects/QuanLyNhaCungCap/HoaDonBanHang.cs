@@ -1,0 +1,100 @@
+using System.Linq;
+using System.ComponentModel;
+using DevExpress.Xpo;
+using DevExpress.ExpressApp;
+using DevExpress.ExpressApp.DC;
+using DevExpress.Data.Filtering;
+using DevExpress.Persistent.Base;
+using DevExpress.Persistent.BaseImpl;
+using DevExpress.Persistent.Validation;
+using DevExpress.ExpressApp.Model;
+
+namespace RENTEVEL.Module.BusinessObjects.QuanLyNhaCungCap
+{
+    [DefaultClassOptions]
+    [NavigationItem("Quản lý Công nợ")]
+    [ImageName("BO_Report")]
+    [DefaultProperty("MaHoaDon")]
+    [XafDisplayName("Hóa đơn Bán hàng")]
+    public class HoaDonBanHang : BaseObject // Inherit from a different class to add a DefaultClassOptionsAttribute.
+    {
+        public HoaDonBanHang(Session session)
+            : base(session)
+        {
+        }
+        public override void AfterConstruction()
+        {
+            base.AfterConstruction();
+            // Place your initialization code here (https://docs.devexpress.com/eXpressAppFramework/CustomDocument112834).
+        }
+
+        string maHoaDon;
+        [XafDisplayName("Mã hóa đơn"), DetailViewLayout("Thông tin hóa đơn")]
+        public string MaHoaDon
+        {
+            get
+            {
+                return maHoaDon;
+            }
+            set
+            {
+                SetPropertyValue(nameof(MaHoaDon), ref maHoaDon, value);
+            }
+        }
+        KhachHang khachHang;
+        [XafDisplayName("Khách hàng"), DetailViewLayout("Thông tin hóa đơn")]
+        public KhachHang KhachHang
+        {
+            get
+            {
+                return khachHang;
+            }
+            set
+            {
+                SetPropertyValue(nameof(KhachHang), ref khachHang, value);
+            }
+        }
+
+        RENTEVEL.Module.BusinessObjects.QuanLyTaiChinh.DanhSachQuan tenQuan;
+        [XafDisplayName("Tên quán"), DetailViewLayout("Thông tin hóa đơn")]
+        public RENTEVEL.Module.BusinessObjects.QuanLyTaiChinh.DanhSachQuan TenQuan
+        {
+            get
+            {
+                return tenQuan;
+            }
+            set
+            {
+                SetPropertyValue(nameof(TenQuan), ref tenQuan, value);
+            }
+        }
+
+        decimal soTien;
+        [XafDisplayName("Số tiền"), DetailViewLayout("Thông tin hóa đơn")]
+        public decimal SoTien
+        {
+            get
+            {
+                return soTien;
+            }
+            set
+            {
+                SetPropertyValue(nameof(SoTien), ref soTien, value);
+            }
+        }
+
+        string ghiChu;
+        [XafDisplayName("Ghi chú"), DetailViewLayout("Thông tin hóa đơn")]
+        public string GhiChu
+        {
+            get
+            {
+                return ghiChu;
+            }
+            set
+            {
+                SetPropertyValue(nameof(GhiChu), ref ghiChu, value);
+            }
+        }
+    }
+}
