@@ -7,11 +7,8 @@ using DevExpress.Persistent.Base;
 using DevExpress.Persistent.BaseImpl;
 using DevExpress.Persistent.Validation;
 using System.ComponentModel;
-using DevExpress.Xpo.DB;
 using DevExpress.ExpressApp.Utils;
-using DevExpress.Xpo.Metadata;
 using DevExpress.ExpressApp.Security;
-using DevExpress.ExpressApp.Security.Strategy;
 using DevExpress.ExpressApp.Model;
 using DevExpress.ExpressApp.SystemModule;
 using System.Net.Http;
@@ -337,6 +334,25 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         {
             var soLuongRuouDoi = doiRuou.SoLuongRuouDoi;
             var soLuongRuouDoiToiDa = doiRuou.SoLuongRuouDoiToiDa;
+            if (soLuongRuouDoi > soLuongRuouDoiToiDa)
+            {
+                throw new UserFriendlyException("Số lượng đổi vượt quá số chai nguyên còn lại: " + soLuongRuouDoiToiDa + " chai.");
+            }
+            // Rượu khách đổi rời thẻ gửi như một lần trả rượu
+            QuanLyLayRuou layRuou = new QuanLyLayRuou(Session);
+            layRuou.ChiTietGuiRuou = this;
+            layRuou.SoLuong = soLuongRuouDoi;
+            layRuou.GhiChu = doiRuou.GhiChu;
+            // Rượu khách nhận xuất khỏi kho quán như một lần bán
+            if (doiRuou.SoLuongKhachNhan > 0)
+            {
+                QuanLyBanRuou banRuou = new QuanLyBanRuou(Session);
+                banRuou.TenRuou = doiRuou.TenRuouKhachNhan;
+                banRuou.SoLuong = doiRuou.SoLuongKhachNhan;
+                banRuou.TenKhachHang = TenKhachHang;
+                banRuou.NgayBan = DateTime.Now;
+                banRuou.GhiChu = doiRuou.GhiChu;
+            }
         }
 
         [Action(Caption = "Cập nhật XNT", ImageName = "Attention", AutoCommit = true)]

@@ -114,6 +114,15 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                     this.TonKhoGui = SumSoluong;
                 }
             }
+
+            if (this.NhatKyDieuChinh.Count > 0)
+            {
+                int SumSoluong = this.NhatKyDieuChinh.Sum(a => a.LoaiDieuChinh == LoaiDieuChinh.Tang ? a.SoLuong : -a.SoLuong);
+                if (this.TongDieuChinh != SumSoluong)
+                {
+                    this.TongDieuChinh = SumSoluong;
+                }
+            }
         }
 
         private double hanGui;

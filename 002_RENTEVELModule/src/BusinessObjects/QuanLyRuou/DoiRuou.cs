@@ -1,6 +1,5 @@
 using DevExpress.ExpressApp.DC;
 using RENTEVEL.Module.BusinessObjects.QuanLyRuou;
-using DevExpress.ExpressApp.Data;
 using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou

@@ -12,7 +12,6 @@ using DevExpress.ExpressApp.DC;
 using DevExpress.ExpressApp.Model;
 using DNQUtilities;
 using DNQUtilities.Common;
-using DNQUtilities.Report;
 using DevExpress.ExpressApp.Security;
 using System.Collections.Generic;
 

@@ -11,7 +11,6 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
     using DevExpress.ExpressApp.Model;
     using DevExpress.Persistent.Validation;
     using DevExpress.ExpressApp.DC;
-    using RENTEVEL.Module.BusinessObjects.DonHang;
     using RENTEVEL.Module.BusinessObjects.ThietLap;
     using System.Linq.Expressions;
 

@@ -4,11 +4,8 @@ using DevExpress.Data.Filtering;
 using DevExpress.Persistent.Base;
 using DevExpress.Persistent.BaseImpl;
 using System.ComponentModel;
-using DevExpress.Xpo.DB;
 using DevExpress.ExpressApp.Utils;
-using DevExpress.Xpo.Metadata;
 using DevExpress.ExpressApp.Security;
-using DevExpress.ExpressApp.Security.Strategy;
 
 namespace RENTEVEL.Module.BusinessObjects.ThietLap
 {
