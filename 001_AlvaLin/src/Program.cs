@@ -27,7 +27,7 @@ namespace AlvaLin
             ");
 
             System.Threading.Thread.Sleep(1000);
-            string link_update_server = @"https://updates.example/app/master/";
+            string link_update_server = System.Configuration.ConfigurationManager.AppSettings["UpdateServer"] ?? @"https://updates.example/app/master/";
             string[] fileList = { "MELNERAUtilities.dll", "Narzil.Win.exe", "Narzil.Module.dll", "Narzil.Module.Win.dll", "Model.xafml" };
             foreach (string fileName in fileList)
             {
