@@ -37,7 +37,8 @@ namespace Program.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             new Thread(Serve) { IsBackground = true }.Start();
 
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AlvaLin.exe"), Path.Combine(dir, "AlvaLin.exe"));
+            var testsFolder = Path.GetDirectoryName(new Uri(typeof(AlvaLinTests).Assembly.CodeBase).LocalPath);
+            File.Copy(Path.Combine(testsFolder, "AlvaLin.exe"), Path.Combine(dir, "AlvaLin.exe"));
             File.WriteAllText(Path.Combine(dir, "AlvaLin.exe.config"),
                 $"<configuration><appSettings><add key=\"UpdateServer\" value=\"http://127.0.0.1:{port}/\" /></appSettings></configuration>");
         }
