@@ -21,7 +21,6 @@ namespace DevExpress.ExpressApp
     public interface IObjectSpace : IDisposable
     {
         T FindObject<T>(CriteriaOperator criteria);
-        T GetObjectByKey<T>(object key);
         IList<T> GetObjects<T>(CriteriaOperator criteria);
         T CreateObject<T>();
         void Delete(object obj);
@@ -38,7 +37,6 @@ namespace DevExpress.ExpressApp
         public List<ModuleBase> Modules { get; } = new List<ModuleBase>();
         public SecurityStrategyComplex Security { get; set; }
         public TypesInfo TypesInfo { get; } = new TypesInfo();
-        public DetailView LogonView { get; private set; }
 
         public event EventHandler<CreateCustomLogonWindowControllersEventArgs> CreateCustomLogonWindowControllers;
 
@@ -86,9 +84,9 @@ namespace DevExpress.ExpressApp
         {
             var args = new CreateCustomLogonWindowControllersEventArgs();
             CreateCustomLogonWindowControllers?.Invoke(this, args);
-            LogonView = new DetailView(CreateObjectSpace(), Security.Authentication.LogonParameters);
-            LogonView.Activate(args.Controllers);
-            return LogonView;
+            var logonView = new DetailView(CreateObjectSpace(), Security.Authentication.LogonParameters);
+            logonView.Activate(args.Controllers);
+            return logonView;
         }
 
         // Shows the logon window (the caller has filled in the logon parameters), authenticates and makes the
@@ -96,8 +94,7 @@ namespace DevExpress.ExpressApp
         public void Logon()
         {
             AuthenticationBase authentication = Security.Authentication;
-            ShowLogonWindow();
-            authentication.SetLogonParameters(LogonView.CurrentObject);
+            authentication.SetLogonParameters(ShowLogonWindow().CurrentObject);
             object user = authentication.Authenticate(CreateObjectSpace());
             SecuritySystem.SetUser(user);
             authentication.ClearSecuredLogonParameters();
@@ -327,7 +324,6 @@ namespace DevExpress.ExpressApp.Xpo
         public static IObjectSpace FindObjectSpaceByObject(object obj) => (obj as PersistentBase)?.Session.Owner as IObjectSpace;
 
         public T FindObject<T>(CriteriaOperator criteria) => Session.FindObject<T>(criteria);
-        public T GetObjectByKey<T>(object key) => Session.GetObjectByKey<T>(key);
         public IList<T> GetObjects<T>(CriteriaOperator criteria) => Session.Query<T>(criteria).ToList();
         public T CreateObject<T>() => (T)Activator.CreateInstance(typeof(T), Session);
 

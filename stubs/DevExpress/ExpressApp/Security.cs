@@ -64,14 +64,7 @@ namespace DevExpress.ExpressApp.Security
 
     public class SecurityStrategyComplex
     {
-        public SecurityStrategyComplex(Type userType, Type roleType, AuthenticationBase authentication)
-        {
-            UserType = userType;
-            RoleType = roleType;
-            Authentication = authentication;
-        }
-        public Type UserType { get; }
-        public Type RoleType { get; }
+        public SecurityStrategyComplex(Type userType, Type roleType, AuthenticationBase authentication) { Authentication = authentication; }
         public AuthenticationBase Authentication { get; }
     }
 }

@@ -31,8 +31,6 @@ namespace DevExpress.ExpressApp.DC
 
         public IEnumerable<ITypeInfo> PersistentTypes => types.Values;
 
-        public ITypeInfo FindTypeInfo(Type type) => types.TryGetValue(type, out TypeInfo info) ? info : null;
-
         internal void Register(IEnumerable<Type> persistentTypes)
         {
             foreach (Type type in persistentTypes.Where(t => !types.ContainsKey(t))) types[type] = new TypeInfo(type);
