@@ -14,6 +14,7 @@ namespace AlvaLin
             {
 
                 pro.Kill();
+                pro.WaitForExit();
             }
 
             Console.WriteLine(@"
@@ -35,22 +36,26 @@ namespace AlvaLin
                 string deleteFile = currentPath + string.Format(@"\{0}", fileName);
 
 
-                if (System.IO.File.Exists(deleteFile))
-                {
-                    System.IO.File.Delete(deleteFile);
-                }
-
                 string fileURL = link_update_server + fileName;
                 try
                 {
                     Console.WriteLine("Bat dau tai file " + fileName);
                     var uri = new Uri(fileURL);
 
-                    var client = new WebClient();
-                    ServicePointManager.Expect100Continue = true;
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                    client.Headers.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/46.0.2490.33 Safari/537.36");
-                    client.DownloadFile(uri, currentPath + string.Format(@"\{0}", fileName));
+                    using (var client = new WebClient())
+                    {
+                        ServicePointManager.Expect100Continue = true;
+                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                        client.Headers.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/46.0.2490.33 Safari/537.36");
+                        byte[] data = client.DownloadData(uri);
+
+                        // The old file goes only once the new one has arrived.
+                        if (System.IO.File.Exists(deleteFile))
+                        {
+                            System.IO.File.Delete(deleteFile);
+                        }
+                        System.IO.File.WriteAllBytes(currentPath + string.Format(@"\{0}", fileName), data);
+                    }
 
                     Console.WriteLine("Hoan thanh tai file: " + fileName);
                     Console.WriteLine("-------------------------------");

@@ -72,7 +72,7 @@ namespace Program.Tests
                 process.StandardInput.Flush();
                 Assert.True(process.WaitForExit(60000), Output);
             }
-            Assert.False(File.Exists(Path.Combine(dir, "Narzil.Module.dll"))); // the old copy is deleted before the download fails
+            Assert.Equal("old Narzil.Module.dll", File.ReadAllText(Path.Combine(dir, "Narzil.Module.dll"))); // a failed download keeps the old copy
             foreach (var name in served.Keys)
             {
                 Assert.Equal(served[name], File.ReadAllBytes(Path.Combine(dir, name)));
