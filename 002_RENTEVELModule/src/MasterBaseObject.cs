@@ -39,12 +39,12 @@ namespace RENTEVEL.Module
     // the rule and leaves only the role branch. With [NonPersistent] on the class, XPO makes no
     // table for it and stores its persistent members in each descendant's table.
     [RuleCriteria("DontDeleteObject", DefaultContexts.Delete, "([Protection] == False AND [ObjectOwner.Oid] == CurrentUserId()) OR IsCurrentUserInRole('Ultimate') OR IsCurrentUserInRole('Quản lý dữ liệu')", SkipNullOrEmptyValues = false, CustomMessageTemplate = "Không được quyền xoá đối tượng này! Bạn không phải là chủ sở hữu hoặc dữ liệu này đã được bảo vệ.")]
-    [Appearance("ActionVisibilityShow", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodForbiddenToDelete", Criteria = "[Protection] == True", Context = "Any", Visibility = ViewItemVisibility.Show)]
-    [Appearance("ActionVisibilityHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodUnForbiddenToDelete", Criteria = "[Protection] == False", Context = "Any", Visibility = ViewItemVisibility.Show)]
-    [Appearance("ActionVisibilityAlwayHideHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodUnForbiddenToDelete", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Show)]
-    [Appearance("ActionVisibilityAlwayHideShow", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodForbiddenToDelete", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Show)]
-    [Appearance("ActionThayDoiNguoiTaoHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ThayDoiNguoiTao.ObjectOwnerChange", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Show)]
-    [Appearance("ActionPhucHoiDoiTuongHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.PhucHoiDoiTuong", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Show)]
+    [Appearance("ActionVisibilityShow", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodForbiddenToDelete", Criteria = "[Protection] == True", Context = "Any", Visibility = ViewItemVisibility.Hide)]
+    [Appearance("ActionVisibilityHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodUnForbiddenToDelete", Criteria = "[Protection] == False", Context = "Any", Visibility = ViewItemVisibility.Hide)]
+    [Appearance("ActionVisibilityAlwayHideHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodUnForbiddenToDelete", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Hide)]
+    [Appearance("ActionVisibilityAlwayHideShow", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ActionMethodForbiddenToDelete", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Hide)]
+    [Appearance("ActionThayDoiNguoiTaoHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.ThayDoiNguoiTao.ObjectOwnerChange", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Hide)]
+    [Appearance("ActionPhucHoiDoiTuongHide", AppearanceItemType = "Action", TargetItems = "MasterBaseObject.PhucHoiDoiTuong", Criteria = "!IsCurrentUserInRole('Ultimate')", Context = "Any", Visibility = ViewItemVisibility.Hide)]
     [NonPersistent]
     public class MasterBaseObject : BaseObject
     {
@@ -264,7 +264,7 @@ namespace RENTEVEL.Module
         // The audit records are loaded through the object's weak reference on first read and
         // cached in auditTrail for the life of the instance.
         [XafDisplayName("Lịch sử chỉnh sửa")]
-        [Appearance("MasterBaseObject-AuditTrail-AnThuocTinh", Criteria = "!IsCurrentUserInRole('AuditTrailViewer')", Context = "DetailView", Visibility = ViewItemVisibility.Show)]
+        [Appearance("MasterBaseObject-AuditTrail-AnThuocTinh", Criteria = "!IsCurrentUserInRole('AuditTrailViewer')", Context = "DetailView", Visibility = ViewItemVisibility.Hide)]
         [Index(99)]
         public XPCollection<AuditDataItemPersistent> AuditTrail
         {
@@ -351,9 +351,8 @@ namespace RENTEVEL.Module
 
 
         // One Slack attachment carries the title, text, fields, the current user name and this
-        // assembly's version, and is posted as a message to the webhook. This must run on the
-        // thread started by GuiBaoCaoToiSlack: it ends by aborting the thread in newThread, and a
-        // direct call with that field null throws after the post.
+        // assembly's version, and is posted as a message to the webhook. It ends by aborting its own
+        // thread when that is still the one in newThread, so a later post's thread is left to run.
         public void FunctionGuiBaoCaoToiSlack(string webhook, string text, string title, List<Slack.Webhooks.SlackField> fields)
         {
             // ServicePointManager is process-wide, so this sets TLS 1.2 for every later connection
@@ -387,7 +386,10 @@ namespace RENTEVEL.Module
             var slackClient = new Slack.Webhooks.SlackClient(webhook);
             slackClient.Post(message);
 
-            newThread.Abort();
+            if (newThread == Thread.CurrentThread)
+            {
+                newThread.Abort();
+            }
         }
     }
 }

@@ -146,6 +146,14 @@ namespace Program.Tests
                 Assert.Equal(new[] { 15.0, 4, 11, 1, 2, 14 }, new[] { wine.TongNhapKho, wine.TongDaBan, wine.TonKhoBan, wine.TonKhoGui, wine.TongDieuChinh, wine.TonThucTe });
                 Assert.Same(back, wine.QuanLyLayRuou.Single());
                 Assert.Empty(other.QuanLyLayRuou);
+
+                // With the last record of each list deleted, XNT brings the totals back to zero.
+                foreach (object record in wine.NhapKhoRuou.Cast<object>().Concat(wine.QuanLyBanRuou).Concat(wine.NhatKyDieuChinh).Concat(new object[] { back, deposit, deposit.SoTheRuou }))
+                {
+                    app.ObjectSpace.Delete(record);
+                }
+                app.Run(wine, "XNT");
+                Assert.Equal(new[] { 0.0, 0, 0, 0 }, new[] { wine.TongNhapKho, wine.TongDaBan, wine.TonKhoGui, wine.TongDieuChinh });
             }
         }
     }

@@ -171,6 +171,17 @@ namespace Program.Tests
                 item = Item(id);
                 Assert.Equal(new[] { "5", "2", "7" }, new[] { item["tonkhoquan"].N, item["tonkhogui"].N, item["tonkho"].N });
                 Assert.Equal("kept", item["note"].S);
+
+                // A sale moved to another wine refreshes the figures of both.
+                string otherId = "W-" + Guid.NewGuid();
+                var other = app.Create<DanhMucRuou>(w => { w.MaRuou = otherId; w.TenRuou = "Chivas 12"; });
+                var sale = app.Create<QuanLyBanRuou>(s => { s.TenRuou = wine; s.SoLuong = 1; });
+                app.ObjectSpace.CommitChanges();
+                Assert.Equal("4", Item(id)["tonkhoquan"].N);
+                sale.TenRuou = other;
+                app.ObjectSpace.CommitChanges();
+                Assert.Equal("5", Item(id)["tonkhoquan"].N);
+                Assert.Equal("-1", Item(otherId)["tonkhoquan"].N);
             }
         }
 
@@ -207,22 +218,27 @@ namespace Program.Tests
             string file = Path.Combine(root.FullName, "stubs/google-sheets/data", id + ".csv");
             try
             {
-                File.WriteAllText(file, "SoThuTu\n1,Evvoro,TK001,02/03/2024,Thu bán rượu,2500000,1\n,Evvoro,TK001,02/03/2024,Bỏ qua,1,1\n2,Evvoro,TK002,03/03/2024,Chi mua đá,350000,2\n");
+                // Rows without a number in the first cell (a heading, a blank first cell, an empty row) are skipped.
+                File.WriteAllText(file, "SoThuTu\nSTT,Tên quán\n1,Evvoro,TK001,02/03/2024,Thu bán rượu,2500000,1,Đá Sạch,Bán hàng\n,Evvoro,TK001,02/03/2024,Bỏ qua,1,1\n\n2,Evvoro,TK002,03/03/2024,Chi mua đá,350000,2\n");
                 using (var app = new TestApp())
                 {
                     var importer = app.Create<GoogleDocsImporter>(i => i.DocFileID = id);
                     app.Run(importer, "Import Sổ quỹ");
                     Assert.Equal(new[] { 1, 2 }, importer.GoogleDocsImporterItems.Select(i => i.SoThuTu).OrderBy(n => n));
                     var first = importer.GoogleDocsImporterItems.Single(i => i.SoThuTu == 1);
-                    Assert.Equal(new[] { "Evvoro", "TK001", "02/03/2024", "Thu bán rượu", "2500000", "1" },
-                        new[] { first.TenQuan, first.SoTaiKhoan, first.ThoiGianThucHien, first.NoiDung, first.SoTien, first.PhanLoai });
+                    Assert.Equal(new[] { "Evvoro", "TK001", "02/03/2024", "Thu bán rượu", "2500000", "1", "Đá Sạch", "Bán hàng" },
+                        new[] { first.TenQuan, first.SoTaiKhoan, first.ThoiGianThucHien, first.NoiDung, first.SoTien, first.PhanLoai, first.NhaCungCapStr, first.HoatDongKinhDoanhStr });
 
-                    File.WriteAllText(file, "SoThuTu\n1,Quán B,TK009,04/03/2024,Nội dung mới,100,2,Đá Sạch,Mua hàng\n3,Evvoro,TK001,05/03/2024,Thu,5,1\n");
+                    // Row 2 comes back with its trailing cells empty (left out by the API): it keeps its values.
+                    File.WriteAllText(file, "SoThuTu\n1,Quán B,TK009,04/03/2024,Nội dung mới,100,2,Đá Sạch,Mua hàng\nTổng,,,\n2,Evvoro\n3,Evvoro,TK001,05/03/2024,Thu,5,1,Điện lực,Chi phí\n");
                     app.Run(importer, "Import Sổ quỹ");
                     Assert.Equal(new[] { 1, 2, 3 }, importer.GoogleDocsImporterItems.Select(i => i.SoThuTu).OrderBy(n => n));
                     Assert.Same(first, importer.GoogleDocsImporterItems.Single(i => i.SoThuTu == 1));
                     Assert.Equal(new[] { "Quán B", "TK009", "04/03/2024", "Nội dung mới", "100", "2", "Đá Sạch", "Mua hàng" },
                         new[] { first.TenQuan, first.SoTaiKhoan, first.ThoiGianThucHien, first.NoiDung, first.SoTien, first.PhanLoai, first.NhaCungCapStr, first.HoatDongKinhDoanhStr });
+                    Assert.Equal("TK002", importer.GoogleDocsImporterItems.Single(i => i.SoThuTu == 2).SoTaiKhoan);
+                    var third = importer.GoogleDocsImporterItems.Single(i => i.SoThuTu == 3);
+                    Assert.Equal(new[] { "Điện lực", "Chi phí" }, new[] { third.NhaCungCapStr, third.HoatDongKinhDoanhStr });
                 }
             }
             finally
@@ -240,6 +256,7 @@ namespace Program.Tests
                 var shop = app.Create<DanhSachQuan>(q => q.TenQuan = "Evvoro");
                 var importer = app.Create<GoogleDocsImporter>(i => i.DocFileID = "so-quy");
                 var paid = app.Create<GoogleDocsImporterItems>(i => { i.GoogleDocsImporter = importer; i.TenQuan = "Evvoro"; i.SoTaiKhoan = "TK001"; i.ThoiGianThucHien = "02/03/2024"; i.SoTien = "2500000"; i.PhanLoai = "1"; i.NoiDung = "Thu"; });
+                var badDate = app.Create<GoogleDocsImporterItems>(i => { i.GoogleDocsImporter = importer; i.ThoiGianThucHien = "31/02/2024"; i.SoTien = "7"; });
                 var blank = app.Create<GoogleDocsImporterItems>(i => { i.GoogleDocsImporter = importer; i.ThoiGianThucHien = ""; i.SoTien = "abc"; i.PhanLoai = "2"; });
                 app.Run(importer, "Đồng bộ tất cả");
                 NhatKyThuChi entry = paid.NhatKyThuChi;
@@ -252,6 +269,8 @@ namespace Program.Tests
                 Assert.Equal(DateTime.MinValue, blank.NhatKyThuChi.ThoiGianThucHien);
                 Assert.Equal(0m, blank.NhatKyThuChi.SoTien);
                 Assert.Equal(PhanLoaiThuChi.Chi, blank.NhatKyThuChi.PhanLoai);
+                Assert.Equal(DateTime.MinValue, badDate.NhatKyThuChi.ThoiGianThucHien);
+                Assert.Equal(7m, badDate.NhatKyThuChi.SoTien);
 
                 paid.SoTien = "100";
                 paid.PhanLoai = "0";
@@ -259,7 +278,7 @@ namespace Program.Tests
                 Assert.Same(entry, paid.NhatKyThuChi);
                 Assert.Equal(100m, entry.SoTien);
                 Assert.Equal(PhanLoaiThuChi.None, entry.PhanLoai);
-                Assert.Equal(2, app.Application.CreateObjectSpace().GetObjects<NhatKyThuChi>(null).Count);
+                Assert.Equal(3, app.Application.CreateObjectSpace().GetObjects<NhatKyThuChi>(null).Count);
             }
         }
     }

@@ -30,6 +30,7 @@ namespace RENTEVEL.Module.Controllers
         }
         protected override void OnDeactivated()
         {
+            ObjectSpace.Reloaded -= ObjectSpace_Reloaded;
             base.OnDeactivated();
         }
     }

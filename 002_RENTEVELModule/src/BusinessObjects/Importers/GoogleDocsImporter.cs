@@ -51,7 +51,8 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
                 {
                     foreach (var row in values)
                     {
-                        if (!string.IsNullOrEmpty((row[0].ToString())))
+                        // Dòng không có số thứ tự (dòng tiêu đề, ô trống, dòng trống) thì bỏ qua
+                        if (row.Count > 0 && int.TryParse(row[0].ToString(), out _))
                         {
                             if (GoogleDocsImporterItems.Count == 0)
                             {
@@ -101,6 +102,20 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
                                 try
                                 {
                                     googleDocsImporterItems.PhanLoai = row[6].ToString();
+                                }
+                                catch (Exception)
+                                {
+                                }
+                                try
+                                {
+                                    googleDocsImporterItems.NhaCungCapStr = row[7].ToString();
+                                }
+                                catch (Exception)
+                                {
+                                }
+                                try
+                                {
+                                    googleDocsImporterItems.HoatDongKinhDoanhStr = row[8].ToString();
                                 }
                                 catch (Exception)
                                 {
@@ -163,14 +178,29 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
                                     catch (Exception)
                                     {
                                     }
+                                    try
+                                    {
+                                        googleDocsImporterItems.NhaCungCapStr = row[7].ToString();
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                    try
+                                    {
+                                        googleDocsImporterItems.HoatDongKinhDoanhStr = row[8].ToString();
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
 
                                     GoogleDocsImporterItems.Add(googleDocsImporterItems);
                                 }
                                 else
                                 {
                                     int soThuTuString = Convert.ToInt32(row[0].ToString());
-                                    string tenQuanString = row[1].ToString();
-                                    string soTaiKhoanString = row[2].ToString();
+                                    // Ô trống ở cuối dòng không được trả về: giữ giá trị cũ
+                                    string tenQuanString = row.Count > 1 ? row[1].ToString() : itemAdd.TenQuan;
+                                    string soTaiKhoanString = row.Count > 2 ? row[2].ToString() : itemAdd.SoTaiKhoan;
 
                                     try
                                     {

@@ -93,7 +93,7 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
         {
             if (!string.IsNullOrEmpty(ThoiGianThucHien))
             {
-                DateTime date = DateTime.Parse(ThoiGianThucHien, new CultureInfo("vi-VN"));
+                DateTime.TryParse(ThoiGianThucHien, new CultureInfo("vi-VN"), DateTimeStyles.None, out DateTime date);
                 if (date > DateTime.MinValue)
                 {
                     if (ThoiGianThucHienDateTime != date)

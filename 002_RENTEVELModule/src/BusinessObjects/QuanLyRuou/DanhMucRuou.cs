@@ -88,7 +88,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         [ActionAttribute(Caption = "XNT", ConfirmationMessage = "Are you sure?", ImageName = "Attention", AutoCommit = true)]
         public void ActionXuatNhapTonMethod()
         {
-            if (this.NhapKhoRuou.Count > 0)
+            if (this.NhapKhoRuou.Count > 0 || this.TongNhapKho != 0)
             {
                 int SumSoluong = (int)this.NhapKhoRuou.Sum(a => a.SoLuong);
                 if (this.TongNhapKho != SumSoluong)
@@ -97,7 +97,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 }
             }
 
-            if (this.QuanLyBanRuou.Count > 0)
+            if (this.QuanLyBanRuou.Count > 0 || this.TongDaBan != 0)
             {
                 int SumSoluong = (int)this.QuanLyBanRuou.Sum(a => a.SoLuong);
                 if (this.TongDaBan != SumSoluong)
@@ -106,7 +106,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 }
             }
 
-            if (this.QuanLyRuouGui.Count > 0)
+            if (this.QuanLyRuouGui.Count > 0 || this.TonKhoGui != 0)
             {
                 int SumSoluong = (int)this.QuanLyRuouGui.Sum(a => a.SoChaiNguyenConLai);
                 if (this.TonKhoGui != SumSoluong)
@@ -115,7 +115,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 }
             }
 
-            if (this.NhatKyDieuChinh.Count > 0)
+            if (this.NhatKyDieuChinh.Count > 0 || this.TongDieuChinh != 0)
             {
                 int SumSoluong = this.NhatKyDieuChinh.Sum(a => a.LoaiDieuChinh == LoaiDieuChinh.Tang ? a.SoLuong : -a.SoLuong);
                 if (this.TongDieuChinh != SumSoluong)

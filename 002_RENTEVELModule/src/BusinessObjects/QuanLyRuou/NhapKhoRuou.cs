@@ -33,6 +33,12 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 // Gọi phương thức để cập nhật tồn kho trên DynamoDB
                 TenRuou.CapNhatTonKhoLenDynamoDB();
             }
+            // Rượu trước khi đổi (hoặc khi xoá) cũng cập nhật lại tồn kho
+            if (tenRuouTruoc != null && tenRuouTruoc != TenRuou)
+            {
+                tenRuouTruoc.CapNhatTonKhoLenDynamoDB();
+            }
+            tenRuouTruoc = null;
         }
         [DetailViewLayout("Thông tin nhập rượu", 0), XafDisplayName("Mã lô"), Size(100)]
         public string MaLo
@@ -51,7 +57,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         public DanhMucRuou TenRuou
         {
             get { return tenRuou; }
-            set { SetPropertyValue(nameof(TenRuou), ref tenRuou, value); }
+            set { if (tenRuouTruoc == null) tenRuouTruoc = tenRuou; SetPropertyValue(nameof(TenRuou), ref tenRuou, value); }
         }
         [ModelDefault("EditMask", "#,##0 chai"), ModelDefault("DisplayFormat", "#,##0 chai")]
         [DetailViewLayout("Thông tin nhập rượu", 0), XafDisplayName("Số lượng nhập")]
@@ -95,5 +101,6 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         private double soLuongDaBan;
         private DateTime ngayNhapKho;
         private DanhMucRuou tenRuou;
+        private DanhMucRuou tenRuouTruoc;
     }
 }

@@ -26,12 +26,18 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 // Gọi phương thức để cập nhật tồn kho trên DynamoDB
                 TenRuou.CapNhatTonKhoLenDynamoDB();
             }
+            // Rượu trước khi đổi (hoặc khi xoá) cũng cập nhật lại tồn kho
+            if (tenRuouTruoc != null && tenRuouTruoc != TenRuou)
+            {
+                tenRuouTruoc.CapNhatTonKhoLenDynamoDB();
+            }
+            tenRuouTruoc = null;
         }
         [DetailViewLayout("Thông tin bán rượu", 0), XafDisplayName("Tên rượu"), Association("DanhMucRuou-QuanLyBanRuou")]
         public DanhMucRuou TenRuou
         {
             get { return tenRuou; }
-            set { SetPropertyValue(nameof(TenRuou), ref tenRuou, value); }
+            set { if (tenRuouTruoc == null) tenRuouTruoc = tenRuou; SetPropertyValue(nameof(TenRuou), ref tenRuou, value); }
         }
         [Browsable(false), DetailViewLayout("Thông tin bán rượu", 0), XafDisplayName("Mã lô"), Association("NhapKhoRuou-QuanLyBanRuou")]
         public NhapKhoRuou MaLo
@@ -74,6 +80,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         private double soLuong;
         private DateTime ngayBan;
         private DanhMucRuou tenRuou;
+        private DanhMucRuou tenRuouTruoc;
         private NhapKhoRuou maLo;
     }
 }
