@@ -13,7 +13,7 @@ case "${1:-}" in
       grep -q "DynamoDB (dynalite) on" run/dynamodb.log && grep -q . run/sheets.log && grep -q . run/slack.log && exit 0
       sleep 0.2
     done
-    echo "servers did not start:"; cat run/*.log; exit 1 ;;
+    echo "servers did not start:"; cat run/*.log; bash "$0" stop; exit 1 ;;
   stop)
     for name in sheets slack dynamodb; do
       [ -f run/$name.pid ] && kill "$(cat run/$name.pid)" 2>/dev/null; rm -f run/$name.pid
