@@ -80,7 +80,7 @@ namespace RENTEVEL.Module
 
         private PermissionPolicyUser _ObjectOwner;
 
-        private bool pRotection;
+        private bool protection;
 
         #region Action thay đổi chủ sở hữu
 
@@ -249,8 +249,8 @@ namespace RENTEVEL.Module
         [Persistent("ForbiddenToDelete")]
         public bool Protection
         {
-            get => pRotection;
-            set => SetPropertyValue("Protection", ref pRotection, value);
+            get => protection;
+            set => SetPropertyValue("Protection", ref protection, value);
         }
 
         [Browsable(false)]

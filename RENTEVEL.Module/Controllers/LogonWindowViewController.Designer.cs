@@ -6,7 +6,7 @@ namespace RENTEVEL.Module.Controllers
         /// Required designer variable.
         /// </summary>
         private System.ComponentModel.IContainer components = null;
-        private DevExpress.ExpressApp.Actions.SimpleAction simpleAction1;
+        private DevExpress.ExpressApp.Actions.SimpleAction dangKyAction;
         /// <summary>
         /// Clean up any resources being used.
         /// </summary>
@@ -25,20 +25,20 @@ namespace RENTEVEL.Module.Controllers
         /// the contents of this method with the code editor.
         /// </summary>
         private void InitializeComponent() {
-            this.simpleAction1 = new DevExpress.ExpressApp.Actions.SimpleAction();
+            this.dangKyAction = new DevExpress.ExpressApp.Actions.SimpleAction();
 
             // 
-            // simpleAction1
+            // dangKyAction
             // 
-            this.simpleAction1.Caption = "Đăng ký";
-            this.simpleAction1.Category = "PopupActions";
-            this.simpleAction1.ConfirmationMessage = null;
-            this.simpleAction1.Id = "fce35ced-c94d-4d98-9051-7d864576062e";
-            this.simpleAction1.TargetObjectType = typeof(DevExpress.ExpressApp.Security.AuthenticationStandardLogonParameters);
-            this.simpleAction1.ToolTip = null;
-            this.simpleAction1.Execute += new DevExpress.ExpressApp.Actions.SimpleActionExecuteEventHandler(this.simpleAction1_Execute);
+            this.dangKyAction.Caption = "Đăng ký";
+            this.dangKyAction.Category = "PopupActions";
+            this.dangKyAction.ConfirmationMessage = null;
+            this.dangKyAction.Id = "fce35ced-c94d-4d98-9051-7d864576062e";
+            this.dangKyAction.TargetObjectType = typeof(DevExpress.ExpressApp.Security.AuthenticationStandardLogonParameters);
+            this.dangKyAction.ToolTip = null;
+            this.dangKyAction.Execute += new DevExpress.ExpressApp.Actions.SimpleActionExecuteEventHandler(this.dangKyAction_Execute);
 
-            this.Actions.Add(this.simpleAction1);
+            this.Actions.Add(this.dangKyAction);
             this.TargetObjectType = typeof(DevExpress.ExpressApp.Security.AuthenticationStandardLogonParameters);
         }
         #endregion

@@ -24,7 +24,7 @@ namespace RENTEVEL.Module.Controllers
             base.OnDeactivated();
         }
 
-        private void simpleAction1_Execute(object sender, SimpleActionExecuteEventArgs e)
+        private void dangKyAction_Execute(object sender, SimpleActionExecuteEventArgs e)
         {
             Process.Start("https://rentevel.auth.ap-southeast-1.amazoncognito.com/signup?client_id=YOUR_COGNITO_CLIENT_ID&response_type=code&scope=phone+email+openid+aws.cognito.signin.user.admin+profile&redirect_uri=https://signup-redirect.example/");
         }

@@ -62,7 +62,7 @@ namespace Program.Tests
                 Assert.True(signUp.Active);
                 // No URL handler under Mono here: the handler is reached and Process.Start refuses the web address.
                 var e = Assert.Throws<Win32Exception>(() => signUp.DoExecute());
-                Assert.Contains("simpleAction1_Execute", e.StackTrace);
+                Assert.Contains("dangKyAction_Execute", e.StackTrace);
             }
         }
 

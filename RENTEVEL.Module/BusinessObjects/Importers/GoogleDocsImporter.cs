@@ -197,7 +197,6 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
                                 }
                                 else
                                 {
-                                    int soThuTuString = Convert.ToInt32(row[0].ToString());
                                     // Ô trống ở cuối dòng không được trả về: giữ giá trị cũ
                                     string tenQuanString = row.Count > 1 ? row[1].ToString() : itemAdd.TenQuan;
                                     string soTaiKhoanString = row.Count > 2 ? row[2].ToString() : itemAdd.SoTaiKhoan;

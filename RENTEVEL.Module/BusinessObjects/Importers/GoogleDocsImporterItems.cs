@@ -27,7 +27,7 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
             base.AfterConstruction();
         }
 
-        public void ActionCreateSoQuytMethod()
+        public void ActionCreateSoQuyMethod()
         {
             if (NhatKyThuChi == null)
             {
@@ -131,7 +131,7 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
             {
                 PhanLoaiThuChi = Module.PhanLoaiThuChi.Chi;
             }
-            ActionCreateSoQuytMethod();
+            ActionCreateSoQuyMethod();
         }
 
 
@@ -176,13 +176,13 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
 
 
         #region "Bảng gốc"
-        private string maNhanVienString;
+        private string tenQuan;
         [Size(100)]
         [XafDisplayName("Tên quán string")]
         public string TenQuan
         {
-            get { return maNhanVienString; }
-            set { SetPropertyValue("TenQuan", ref maNhanVienString, value); }
+            get { return tenQuan; }
+            set { SetPropertyValue("TenQuan", ref tenQuan, value); }
         }
         private DanhSachQuan danhSachQuan;
         [XafDisplayName("Tên quán")]
@@ -199,12 +199,12 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
             get { return soTaiKhoanStr; }
             set { SetPropertyValue("SoTaiKhoan", ref soTaiKhoanStr, value); }
         }
-        private DanhSachTaiKhoan soTaiKhoan;
+        private DanhSachTaiKhoan soTaiKhoanObj;
         [XafDisplayName("Số tài khoản")]
         public DanhSachTaiKhoan SoTaiKhoanObj
         {
-            get { return soTaiKhoan; }
-            set { SetPropertyValue("SoTaiKhoanObj", ref soTaiKhoan, value); }
+            get { return soTaiKhoanObj; }
+            set { SetPropertyValue("SoTaiKhoanObj", ref soTaiKhoanObj, value); }
         }
 
         private string thoiGianThucHien;
@@ -223,13 +223,13 @@ namespace RENTEVEL.Module.BusinessObjects.Importers
             get { return thoiGianThucHienDateTime; }
             set { SetPropertyValue("ThoiGianThucHienDateTime", ref thoiGianThucHienDateTime, value); }
         }
-        private string thangTinhLuong;
+        private string noiDung;
         [Size(100)]
         [XafDisplayName("Nội dung")]
         public string NoiDung
         {
-            get { return thangTinhLuong; }
-            set { SetPropertyValue("NoiDung", ref thangTinhLuong, value); }
+            get { return noiDung; }
+            set { SetPropertyValue("NoiDung", ref noiDung, value); }
         }
 
         private string soTien;

@@ -41,9 +41,8 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
             {
                 if (!String.IsNullOrEmpty(MaRuou))
                 {
-                    string table = MaRuou;
                     AmazonDynamoDB DyDBTableDanhMuc = new AmazonDynamoDB("HAN-DanhMucRuou");
-                    if (DyDBTableDanhMuc.CheckExistBook(table, this.Oid.ToString()))
+                    if (DyDBTableDanhMuc.CheckExistBook(MaRuou, this.Oid.ToString()))
                     {
 
                         Document item = new Document();
@@ -54,7 +53,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                         item["tonkhogui"] = this.TonKhoGui;
                         item["tonkho"] = this.TonThucTe;
 
-                        DyDBTableDanhMuc.UpdateItemStringID(table, item);
+                        DyDBTableDanhMuc.UpdateItemStringID(MaRuou, item);
 
                     }
                     else
@@ -67,7 +66,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                         item["tonkhoquan"] = this.TonKhoBan;
                         item["tonkhogui"] = this.TonKhoGui;
                         item["tonkho"] = this.TonThucTe;
-                        DyDBTableDanhMuc.CreateItemStringID(table, item);
+                        DyDBTableDanhMuc.CreateItemStringID(MaRuou, item);
 
                     }
 
@@ -77,10 +76,10 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
             }
             catch (Exception ex)
             {
-                string tenban = ":mega:Lỗi khi update thông tin lên DynamoDB từ module \"Danh mục rượu\"";
+                string tieuDe = ":mega:Lỗi khi update thông tin lên DynamoDB từ module \"Danh mục rượu\"";
                 string hook_url = SlackAPI.UrlWebhookChannelAppDebug();
                 string tenRuou = "\n Tên rượu: " + this.TenRuou;
-                GuiBaoCaoToiSlack(hook_url, ex.Message + tenRuou, tenban, null);
+                GuiBaoCaoToiSlack(hook_url, ex.Message + tenRuou, tieuDe, null);
             }
         }
 
@@ -331,8 +330,7 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
 
                 operands[0].Value = TenRuou;
 
-                XPCollection<QuanLyLayRuou> Lisrtitem = new XPCollection<QuanLyLayRuou>(Session, filter);
-                return Lisrtitem;
+                return new XPCollection<QuanLyLayRuou>(Session, filter);
             }
 
         }

@@ -1,10 +1,10 @@
 using DevExpress.ExpressApp.DC;
-using RENTEVEL.Module.BusinessObjects.QuanLyRuou;
+using DevExpress.ExpressApp.Model;
 using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
 {
-    [DomainComponent, DevExpress.Xpo.NonPersistent, DevExpress.ExpressApp.DC.XafDisplayName("Đổi rượu")]
+    [DomainComponent, NonPersistent, XafDisplayName("Đổi rượu")]
     public class DoiRuou
     {
         public DoiRuou(ChiTietGuiRuou chiTietGuiRuou)
@@ -14,34 +14,34 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         }
 
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.Model.ModelDefaultAttribute("AllowEdit", "False")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Tên rượu khách đổi")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [ModelDefault("AllowEdit", "False")]
+        [XafDisplayName("Tên rượu khách đổi")]
         public DanhMucRuou TenRuouKhachDoi { get; set; }
 
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.Model.ModelDefaultAttribute("AllowEdit", "False")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Số lượng đổi tối đa")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [ModelDefault("AllowEdit", "False")]
+        [XafDisplayName("Số lượng đổi tối đa")]
         public double SoLuongRuouDoiToiDa { get; set; }
 
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Số lượng đổi")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [XafDisplayName("Số lượng đổi")]
         public double SoLuongRuouDoi { get; set; }
 
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Tên rượu khách nhận")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [XafDisplayName("Tên rượu khách nhận")]
         public DanhMucRuou TenRuouKhachNhan { get; set; }
 
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Số lượng nhận")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [XafDisplayName("Số lượng nhận")]
         public double SoLuongKhachNhan { get; set; }
 
-        [DevExpress.ExpressApp.Model.DetailViewLayoutAttribute("Chi tiết đổi rượu")]
-        [DevExpress.ExpressApp.DC.XafDisplayNameAttribute("Ghi chú")]
+        [DetailViewLayout("Chi tiết đổi rượu")]
+        [XafDisplayName("Ghi chú")]
         public string GhiChu { get; set; }
 
 

@@ -43,14 +43,14 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         [ActionAttribute(PredefinedCategory.View, Caption = "Gửi email", ImageName = "email", AutoCommit = true, TargetObjectsCriteria = "[XacNhanGuiEmail] == true", ToolTip = "Hành động này bị giới hạn quyền sử dụng.")]
         public void GuiEmail(EmailGuiReport _email)
         {
-            string ClassName = "Báo cáo tồn kho";
+            string tenReport = "Báo cáo tồn kho";
             string fileName = "Báo cáo tồn kho từ ngày " + this.TuNgay.ToString("dd-MM-yyyy") + " đến ngày " + this.DenNgay.ToString("dd-MM-yyyy") + ".pdf";
             string TieuDe = _email.TieuDe;
             string[] To_Email = { _email.Email };
             string NoiDungEmail = _email.NoiDungEmail;
             List<KiemKho> ListReport = new List<KiemKho>();
             ListReport.Add(this);
-            this.GhiChu = TaoReportVaGuiEmail(ClassName, ListReport, fileName, TieuDe, To_Email, NoiDungEmail);
+            this.GhiChu = TaoReportVaGuiEmail(tenReport, ListReport, fileName, TieuDe, To_Email, NoiDungEmail);
         }
 
         [ActionAttribute(PredefinedCategory.ObjectsCreation, Caption = "Tạo kỳ tiếp theo", ConfirmationMessage = "Xác nhận gửi tạo kỳ tiếp theo?", ImageName = "email", AutoCommit = true )]

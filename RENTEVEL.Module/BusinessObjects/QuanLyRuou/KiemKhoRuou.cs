@@ -271,19 +271,19 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
                 if (DenNgay > DateTime.MinValue)
                 {
                     var ngayStr = $"{TuNgay.ToString("yyMMdd")}{DenNgay.ToString("yyMMdd")}";
-                    var ngay = Session.FindObject<KiemKho>(CriteriaOperator.Parse($"MaKiemKho='{ngayStr}'"));
-                    if (ngay != null)
+                    var kiemKho = Session.FindObject<KiemKho>(CriteriaOperator.Parse($"MaKiemKho='{ngayStr}'"));
+                    if (kiemKho != null)
                     {
-                        MaKiemKho = ngay;
+                        MaKiemKho = kiemKho;
                     }
                     else
                     {
-                        KiemKho ngayMoi = new KiemKho(Session);
-                        ngayMoi.MaKiemKho = ngayStr;
-                        ngayMoi.TuNgay = TuNgay;
-                        ngayMoi.DenNgay = DenNgay;
-                        ngayMoi.Save();
-                        MaKiemKho = ngayMoi;
+                        KiemKho kiemKhoMoi = new KiemKho(Session);
+                        kiemKhoMoi.MaKiemKho = ngayStr;
+                        kiemKhoMoi.TuNgay = TuNgay;
+                        kiemKhoMoi.DenNgay = DenNgay;
+                        kiemKhoMoi.Save();
+                        MaKiemKho = kiemKhoMoi;
                     }
                 }
             }

@@ -87,15 +87,15 @@ namespace RENTEVEL.Module.BusinessObjects.QuanLyRuou
         [XafDisplayName("Tên rượu")]
         public DanhMucRuou TenRuou { get { if (SoTheRuou != null) { tenRuou = SoTheRuou.TenRuou; } return tenRuou; } set { SetPropertyValue("TenRuou", ref tenRuou, value); } }
 
-        private ChiTietGuiRuou chiTietSoTheRuou;
+        private ChiTietGuiRuou chiTietGuiRuou;
         [DataSourceCriteria("[SoTheRuou] = '@this.SoTheRuou'")]
         [DetailViewLayout("Thông tin trả rượu")]
         [XafDisplayName("Tên rượu")]
         [Association("ChiTietGuiRuou-QuanLyLayRuou")]
         public ChiTietGuiRuou ChiTietGuiRuou
         {
-            get { return chiTietSoTheRuou; }
-            set { SetPropertyValue("ChiTietGuiRuou", ref chiTietSoTheRuou, value); }
+            get { return chiTietGuiRuou; }
+            set { SetPropertyValue("ChiTietGuiRuou", ref chiTietGuiRuou, value); }
         }
 
         private double soLuong;
